@@ -200,8 +200,8 @@ namespace Server_Printer
                 _trayIcon.Icon = _trayAppIcon ?? ResolveTrayIcon();
                 _trayIcon.Visible = true;
             }
-            Hide();
             ShowInTaskbar = false;
+            Hide();
         }
         internal void StartInBackground()
         {
