@@ -2,8 +2,8 @@ using System.Drawing.Printing;
 
 namespace Server_Printer
 {
-    // Lista los puntos de impresion de la base y la impresora de cada uno;
-    // guarda en el API los puntos cuya impresora cambio.
+    // Lista los puntos de impresion de la base y la impresora de cada uno; la impresora del punto
+    // seleccionado se elige entre las instaladas y Guardar envia al API los puntos que cambiaron.
     sealed class FormPuntosImpresoras : Form
     {
         #region Campos
@@ -12,8 +12,9 @@ namespace Server_Printer
         private List<PuntoImpresionRecord> _puntos = new();
         private DataGridView dgvPuntos;
         private DataGridViewTextBoxColumn colPunto;
-        private DataGridViewComboBoxColumn colImpresora;
+        private DataGridViewTextBoxColumn colImpresora;
         private Panel pnlBotones;
+        private ComboBox cmbImpresora;
         private Button btnGuardar;
         private Button btnCerrar;
         #endregion
@@ -33,7 +34,7 @@ namespace Server_Printer
             try
             {
                 _puntos = await _api.GetAsync<PuntoImpresionRecord>("PuntosImpresion");
-                colImpresora.Items.AddRange(PrinterSettings.InstalledPrinters.Cast<string>()
+                cmbImpresora.Items.AddRange(PrinterSettings.InstalledPrinters.Cast<string>()
                     .Concat(_puntos.Select(punto => punto.impresora ?? string.Empty))
                     .Distinct(StringComparer.OrdinalIgnoreCase)
                     .ToArray());
@@ -42,11 +43,26 @@ namespace Server_Printer
                     dgvPuntos.Rows.Add(punto.nombre, punto.impresora ?? string.Empty);
                 }
 
+                dgvPuntos_SelectionChanged(dgvPuntos, EventArgs.Empty);
+
                 btnGuardar.Enabled = true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.GetBaseException().Message, "Puntos de impresion", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void dgvPuntos_SelectionChanged(object? sender, EventArgs e)
+        {
+            cmbImpresora.SelectedItem = dgvPuntos.CurrentRow?.Cells[colImpresora.Index].Value;
+        }
+
+        private void cmbImpresora_SelectedIndexChanged(object? sender, EventArgs e)
+        {
+            if (dgvPuntos.CurrentRow is not null && cmbImpresora.SelectedItem is string impresora)
+            {
+                dgvPuntos.CurrentRow.Cells[colImpresora.Index].Value = impresora;
             }
         }
 
@@ -80,8 +96,9 @@ namespace Server_Printer
         {
             dgvPuntos = new DataGridView();
             colPunto = new DataGridViewTextBoxColumn();
-            colImpresora = new DataGridViewComboBoxColumn();
+            colImpresora = new DataGridViewTextBoxColumn();
             pnlBotones = new Panel();
+            cmbImpresora = new ComboBox();
             btnGuardar = new Button();
             btnCerrar = new Button();
             ((System.ComponentModel.ISupportInitialize)dgvPuntos).BeginInit();
@@ -95,15 +112,18 @@ namespace Server_Printer
             dgvPuntos.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             dgvPuntos.Columns.AddRange(colPunto, colImpresora);
             dgvPuntos.Dock = DockStyle.Fill;
+            dgvPuntos.MultiSelect = false;
             dgvPuntos.Name = "dgvPuntos";
+            dgvPuntos.ReadOnly = true;
             dgvPuntos.RowHeadersVisible = false;
+            dgvPuntos.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
             dgvPuntos.TabIndex = 0;
+            dgvPuntos.SelectionChanged += dgvPuntos_SelectionChanged;
             // 
             // colPunto
             // 
             colPunto.HeaderText = "Punto";
             colPunto.Name = "colPunto";
-            colPunto.ReadOnly = true;
             // 
             // colImpresora
             // 
@@ -112,6 +132,7 @@ namespace Server_Printer
             // 
             // pnlBotones
             // 
+            pnlBotones.Controls.Add(cmbImpresora);
             pnlBotones.Controls.Add(btnGuardar);
             pnlBotones.Controls.Add(btnCerrar);
             pnlBotones.Dock = DockStyle.Bottom;
@@ -119,13 +140,22 @@ namespace Server_Printer
             pnlBotones.Size = new Size(460, 48);
             pnlBotones.TabIndex = 1;
             // 
+            // cmbImpresora
+            // 
+            cmbImpresora.DropDownStyle = ComboBoxStyle.DropDownList;
+            cmbImpresora.Location = new Point(12, 13);
+            cmbImpresora.Name = "cmbImpresora";
+            cmbImpresora.Size = new Size(230, 23);
+            cmbImpresora.TabIndex = 0;
+            cmbImpresora.SelectedIndexChanged += cmbImpresora_SelectedIndexChanged;
+            // 
             // btnGuardar
             // 
             btnGuardar.Enabled = false;
             btnGuardar.Location = new Point(258, 10);
             btnGuardar.Name = "btnGuardar";
             btnGuardar.Size = new Size(90, 29);
-            btnGuardar.TabIndex = 0;
+            btnGuardar.TabIndex = 1;
             btnGuardar.Text = "Guardar";
             btnGuardar.UseVisualStyleBackColor = true;
             btnGuardar.Click += btnGuardar_Click;
@@ -136,7 +166,7 @@ namespace Server_Printer
             btnCerrar.Location = new Point(354, 10);
             btnCerrar.Name = "btnCerrar";
             btnCerrar.Size = new Size(90, 29);
-            btnCerrar.TabIndex = 1;
+            btnCerrar.TabIndex = 2;
             btnCerrar.Text = "Cerrar";
             btnCerrar.UseVisualStyleBackColor = true;
             // 

@@ -118,14 +118,15 @@ public class VentanaPrincipalTests
             {
                 Ui.OnForm<FormPuntosImpresoras>(dialogo =>
                 {
-                    var barra = Ui.Find<DataGridView>(dialogo, "dgvPuntos").Rows.Cast<DataGridViewRow>()
-                        .FirstOrDefault(fila => (string)fila.Cells[0].Value == "BARRA");
+                    var puntos = Ui.Find<DataGridView>(dialogo, "dgvPuntos");
+                    var barra = puntos.Rows.Cast<DataGridViewRow>().FirstOrDefault(fila => (string)fila.Cells[0].Value == "BARRA");
                     if (barra is null)
                     {
                         return false;
                     }
 
-                    barra.Cells[1].Value = "CAJA";
+                    puntos.CurrentCell = barra.Cells[0];
+                    Ui.Find<ComboBox>(dialogo, "cmbImpresora").SelectedItem = "CAJA";
                     Ui.Find<Button>(dialogo, "btnGuardar").PerformClick();
                     return true;
                 });
