@@ -29,12 +29,11 @@ lpadmin -d CAJA
 # A display, when there is none.
 started=()
 if [ -z "${DISPLAY:-}" ]; then
-  export DISPLAY=:99
-  if [ ! -e /tmp/.X11-unix/X99 ]; then
-    Xvfb :99 -screen 0 1280x1024x24 > "$work/xvfb.log" 2>&1 &
-    started+=($!)
-    for _ in $(seq 50); do [ -e /tmp/.X11-unix/X99 ] && break; sleep 0.2; done
-  fi
+  rm -f "$work/display"
+  Xvfb -displayfd 3 -screen 0 1280x1024x24 3> "$work/display" 2> "$work/xvfb.log" &
+  started+=($!)
+  for _ in $(seq 50); do [ -s "$work/display" ] && break; sleep 0.2; done
+  export DISPLAY=":$(cat "$work/display")"
 fi
 
 # winspool.Drv, notepad.exe and powershell.exe stand-ins.
