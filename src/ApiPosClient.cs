@@ -35,6 +35,13 @@ internal sealed class ApiPosClient
         }
     }
 
+    // La fila DBConexion de la base; sin ella el API no sirve a esta base.
+    public async Task<DbConexionRecord> GetDbConexionAsync()
+    {
+        return (await GetAsync<DbConexionRecord>("DBConexion")).FirstOrDefault()
+            ?? throw new InvalidOperationException($"La respuesta del API no trae la configuracion de la base '{_settings.DbBase}'.");
+    }
+
     public async Task PatchAsync(string tabla, int id, object cambios)
     {
         var json = JsonSerializer.Serialize(cambios, JsonOptions.Default);

@@ -31,8 +31,7 @@ namespace Server_Printer
         {
             try
             {
-                _record = (await _api.GetAsync<DbConexionRecord>("DBConexion")).FirstOrDefault()
-                    ?? throw new InvalidOperationException("La respuesta del API no trae la configuracion de esta base.");
+                _record = await _api.GetDbConexionAsync();
                 propertyGrid.SelectedObject = _record;
                 btnGuardar.Enabled = true;
             }

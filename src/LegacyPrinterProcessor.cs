@@ -18,9 +18,7 @@ internal sealed class LegacyPrinterProcessor
 
     public async Task InitializeAsync()
     {
-        var dbConexion = (await _api.GetAsync<DbConexionRecord>("DBConexion")).FirstOrDefault()
-            ?? throw new InvalidOperationException($"La respuesta del API no trae la configuracion de la base '{_settings.DbBase}'.");
-        _settings.ApplyDbConexion(dbConexion);
+        _settings.ApplyDbConexion(await _api.GetDbConexionAsync());
         Log($"DBConexion aplicada: ServidorImpresora={_settings.ServidorImpresora}, NombreMenuVendedor={_settings.NombreMenuVendedor}, CuentaSinImpuesto={_settings.CuentaSinImpuesto}, MeserosCompartidos={_settings.MeserosCompartidos}.");
 
         _empresa = (await _api.GetAsync<EmpresaRecord>("Empresa")).FirstOrDefault() ?? new EmpresaRecord();

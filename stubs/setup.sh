@@ -28,6 +28,7 @@ lpadmin -d CAJA
 
 # A display, when there is none.
 started=()
+trap 'kill "${started[@]}" 2> /dev/null || true; rm -f "$work/api-pos.pid"' EXIT
 if [ -z "${DISPLAY:-}" ]; then
   rm -f "$work/display"
   Xvfb -displayfd 3 -screen 0 1280x1024x24 3> "$work/display" 2> "$work/xvfb.log" &
@@ -50,7 +51,6 @@ rm -rf "$work/api-pos/public" && cp -r "$root/stubs/api-pos/public" "$work/api-p
   --routes "$root/stubs/api-pos/routes.json" --static public --quiet) > "$work/api-pos.log" 2>&1 &
 echo $! > "$work/api-pos.pid"
 started+=($!)
-trap 'kill "${started[@]}" 2> /dev/null || true; rm -f "$work/api-pos.pid"' EXIT
 for _ in $(seq 100); do (echo > /dev/tcp/127.0.0.1/5080) 2> /dev/null && break; sleep 0.2; done
 kill -0 "$(cat "$work/api-pos.pid")" || { cat "$work/api-pos.log"; exit 1; }
 
