@@ -1,3 +1,5 @@
+using System.Reflection;
+
 namespace Server_Printer.Tests;
 
 public class VentanaPrincipalTests
@@ -73,6 +75,28 @@ public class VentanaPrincipalTests
             var marca = Spool.Marca("notepad.log");
             Ui.Find<Button>(form, "btnAbrirConfig").PerformClick();
             Ui.Pump(() => Spool.Desde("notepad.log", marca).Contains(SettingsLoader.GetSettingsPath()));
+        });
+    }
+
+    [Fact]
+    public void Bandeja_CerrarOcultaLaVentana_AbrirLaMuestra_YSalirLaCierra()
+    {
+        ConVentanaPrincipal(form =>
+        {
+            var bandeja = (NotifyIcon)typeof(Form1).GetField("_trayIcon", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)!;
+            void Elegir(string opcion) => bandeja.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(item => item.Text == opcion).PerformClick();
+
+            form.Close();
+            Assert.False(form.IsDisposed);
+            Assert.False(form.Visible);
+            Assert.False(form.ShowInTaskbar);
+
+            Elegir("Abrir");
+            Assert.True(form.Visible);
+            Assert.True(form.ShowInTaskbar);
+
+            Elegir("Salir");
+            Ui.Pump(() => form.IsDisposed);
         });
     }
 
