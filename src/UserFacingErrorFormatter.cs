@@ -18,7 +18,7 @@ internal static class UserFacingErrorFormatter
                 ? "No se obtuvo respuesta del servidor a tiempo. El sistema seguira intentando automaticamente."
                 : "No se obtuvo respuesta del servidor a tiempo. Revise internet y la configuracion del API.";
         }
-        else if (IsHostOrNetworkError(ex))
+        else if (IsHostOrNetworkError(ex) && !IsUnauthorizedOrForbidden(ex) && !IsServerError(ex))
         {
             notificationKey = "api-network";
             userMessage = automaticRetry

@@ -27,8 +27,8 @@ public class FormateadoresTests
     {
         { new TaskCanceledException(), "api-timeout" },
         { new HttpRequestException("No se pudo consultar Empresa en el API (404)."), "api-network" },
-        { new InvalidOperationException("Solicitud rechazada (401)."), "api-auth" },
-        { new InvalidOperationException("Error interno (500)."), "api-server" },
+        { new HttpRequestException("No se pudo consultar Empresa en el API (401)."), "api-auth" },
+        { new HttpRequestException("No se pudo consultar Empresa en el API (500)."), "api-server" },
         { new InvalidOperationException("La respuesta del API no trae la venta 5."), "api-response" },
         { new ArgumentException("Otro error."), nameof(ArgumentException) },
     };
