@@ -40,7 +40,7 @@ namespace Server_Printer
                     .ToArray());
                 foreach (var punto in _puntos)
                 {
-                    dgvPuntos.Rows.Add(punto.nombre, punto.impresora ?? string.Empty);
+                    dgvPuntos.Rows[dgvPuntos.Rows.Add(punto.nombre, punto.impresora ?? string.Empty)].Tag = punto;
                 }
 
                 dgvPuntos_SelectionChanged(dgvPuntos, EventArgs.Empty);
@@ -73,11 +73,12 @@ namespace Server_Printer
             {
                 for (var i = 0; i < _puntos.Count; i++)
                 {
+                    var punto = (PuntoImpresionRecord)dgvPuntos.Rows[i].Tag!;
                     var impresora = dgvPuntos.Rows[i].Cells[colImpresora.Index].Value as string ?? string.Empty;
-                    if (!string.Equals(impresora, _puntos[i].impresora ?? string.Empty, StringComparison.Ordinal))
+                    if (!string.Equals(impresora, punto.impresora ?? string.Empty, StringComparison.Ordinal))
                     {
-                        await _api.PatchAsync("PuntosImpresion", _puntos[i].id, new { impresora });
-                        _puntos[i].impresora = impresora;
+                        await _api.PatchAsync("PuntosImpresion", punto.id, new { impresora });
+                        punto.impresora = impresora;
                     }
                 }
 

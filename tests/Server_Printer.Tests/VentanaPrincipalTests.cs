@@ -149,6 +149,7 @@ public class VentanaPrincipalTests
                         return false;
                     }
 
+                    puntos.Sort(puntos.Columns[0], System.ComponentModel.ListSortDirection.Ascending);
                     puntos.CurrentCell = barra.Cells[0];
                     Ui.Find<ComboBox>(dialogo, "cmbImpresora").SelectedItem = "CAJA";
                     Ui.Find<Button>(dialogo, "btnGuardar").PerformClick();
