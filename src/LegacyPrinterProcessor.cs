@@ -43,6 +43,7 @@ internal sealed class LegacyPrinterProcessor
         var puntos = await _api.GetAsync<PuntoImpresionRecord>("PuntosImpresion");
         foreach (var comanda in comandas)
         {
+            var pendiente = false;
             var items = (await _api.GetAsync<VDetalleComandas>("VDetalleComandas", ("idVenta", comanda.id)))
                 .Where(item => !item.impreso);
             foreach (var grupo in items.GroupBy(item => item.nombrePunto ?? string.Empty))
@@ -50,7 +51,9 @@ internal sealed class LegacyPrinterProcessor
                 var impresora = puntos.FirstOrDefault(punto => string.Equals(punto.nombre, grupo.Key, StringComparison.OrdinalIgnoreCase))?.impresora ?? string.Empty;
                 if (!PrinterUtilities.PrinterExists(impresora))
                 {
-                    throw new InvalidOperationException($"La impresora '{impresora}' del punto {grupo.Key} no esta instalada. La comanda de la cuenta {comanda.id} queda pendiente.");
+                    Log($"La impresora '{impresora}' del punto {grupo.Key} no esta instalada. La comanda de la cuenta {comanda.id} queda pendiente.");
+                    pendiente = true;
+                    continue;
                 }
 
                 var ticket = TicketFormatter.BuildComanda(_empresa.nombre ?? string.Empty, grupo.Key, comanda, grupo, _settings.NombreMenuVendedor);
@@ -63,7 +66,10 @@ internal sealed class LegacyPrinterProcessor
                 Log($"Comanda de la cuenta {comanda.id} impresa en {impresora} ({grupo.Key}): {grupo.Count()} producto(s).");
             }
 
-            await _api.DeleteAsync("VImprecionComandaAdd", comanda.id);
+            if (!pendiente)
+            {
+                await _api.DeleteAsync("VImprecionComandaAdd", comanda.id);
+            }
         }
     }
 

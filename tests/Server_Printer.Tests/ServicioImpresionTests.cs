@@ -106,18 +106,23 @@ public class ServicioImpresionTests
     }
 
     [Fact]
-    public async Task PuntoConImpresoraNoInstalada_FallaSinSerDeConexion_YLaComandaQuedaPendiente()
+    public async Task PuntoConImpresoraNoInstalada_LaComandaQuedaPendiente_YLasSiguientesSeImprimen()
     {
         var procesador = await ProcesadorAsync();
+        var registro = new List<string>();
+        procesador.LogGenerated += registro.Add;
         await ApiPos.PostAsync("PuntosImpresion", new { id = 30, nombre = "HORNO", impresora = "HORNO" });
         await ApiPos.PostAsync("VDetalleComandas", new { idVenta = 30, nombreProducto = "Pizza", unidad = 1, nombrePunto = "HORNO" });
         await ApiPos.PostAsync("VImprecionComandaAdd", new { id = 30, nombreMesa = "Mesa 1", nombreMesero = "Ana" });
+        await ApiPos.PostAsync("VDetalleComandas", new { idVenta = 31, nombreProducto = "Sopa", unidad = 1, nombrePunto = "COCINA" });
+        await ApiPos.PostAsync("VImprecionComandaAdd", new { id = 31, nombreMesa = "Mesa 2", nombreMesero = "Ana" });
+        var cocina = Spool.Marca("COCINA.prn");
         try
         {
-            var error = await Assert.ThrowsAsync<InvalidOperationException>(procesador.ProcessPendingAsync);
-            Assert.Contains("'HORNO'", error.Message);
-            Assert.Equal(nameof(InvalidOperationException), UserFacingErrorFormatter.Build(error, _settings).NotificationKey);
+            await procesador.ProcessPendingAsync();
+            Assert.Contains(registro, linea => linea.Contains("'HORNO'") && linea.Contains("queda pendiente"));
             Assert.Single(await _api.GetAsync<VImprecionComandaAdd>("VImprecionComandaAdd", ("id", 30)));
+            Assert.Contains("1  Sopa", Spool.Desde("COCINA.prn", cocina));
         }
         finally
         {
