@@ -328,8 +328,7 @@ namespace Server_Printer
                 return false;
             }
             var details = UserFacingErrorFormatter.Build(ex, _settings, true);
-            var normalizedError = ex.GetBaseException().Message;
-            _lastConnectionError = normalizedError;
+            _lastConnectionError = ex.GetBaseException().Message;
             if (_connectionIssueActive)
             {
                 return true;
