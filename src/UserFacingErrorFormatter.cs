@@ -18,13 +18,6 @@ internal static class UserFacingErrorFormatter
                 ? "No se obtuvo respuesta del servidor a tiempo. El sistema seguira intentando automaticamente."
                 : "No se obtuvo respuesta del servidor a tiempo. Revise internet y la configuracion del API.";
         }
-        else if (IsHostOrNetworkError(ex) && !IsUnauthorizedOrForbidden(ex) && !IsServerError(ex))
-        {
-            notificationKey = "api-network";
-            userMessage = automaticRetry
-                ? "No fue posible conectarse con el servidor de VALMERIX. El sistema seguira intentando automaticamente."
-                : "No fue posible conectarse con el servidor de VALMERIX. Revise internet, red local o la URL del API.";
-        }
         else if (IsUnauthorizedOrForbidden(ex))
         {
             notificationKey = "api-auth";
@@ -34,6 +27,13 @@ internal static class UserFacingErrorFormatter
         {
             notificationKey = "api-server";
             userMessage = "El servidor devolvio un error al procesar la solicitud. Si continua ocurriendo, reporte el caso a soporte.";
+        }
+        else if (IsHostOrNetworkError(ex))
+        {
+            notificationKey = "api-network";
+            userMessage = automaticRetry
+                ? "No fue posible conectarse con el servidor de VALMERIX. El sistema seguira intentando automaticamente."
+                : "No fue posible conectarse con el servidor de VALMERIX. Revise internet, red local o la URL del API.";
         }
         else if (IsUnexpectedResponse(ex))
         {
